@@ -26,9 +26,6 @@ public class PluginTests
         return prefab.AddComponent<T>();
     }
 
-    private static string Furnace(Smelter smelter) =>
-        string.Join(",", smelter.m_conversion.Select(c => c.m_from.gameObject.name + ">" + c.m_to.gameObject.name));
-
     [Fact]
     public void RegistersThreeGaldrTableRecipesByDefault()
     {
@@ -62,26 +59,24 @@ public class PluginTests
     [Fact]
     public void AddsEachMissingBlastFurnaceConversionOnce()
     {
-        foreach (var item in new[] { "IronScrap", "Iron", "CopperOre", "Copper", "BlackMetal" }) Prefab<ItemDrop>(item);
+        var items = new[] { "IronScrap", "Iron", "CopperOre", "Copper", "BlackMetal" }.ToDictionary(n => n, Prefab<ItemDrop>);
         PrefabManager.Instance.AddPrefab(new GameObject("TinOre"));
         var smelter = Prefab<Smelter>("blastfurnace");
-        smelter.m_conversion.Add(new Smelter.ItemConversion
-        {
-            m_from = PrefabManager.Instance.GetPrefab("IronScrap").GetComponent<ItemDrop>(),
-            m_to = PrefabManager.Instance.GetPrefab("BlackMetal").GetComponent<ItemDrop>()
-        });
+        smelter.m_conversion.Add(new Smelter.ItemConversion { m_from = items["IronScrap"], m_to = items["BlackMetal"] });
         var plugin = Load("[General]\nEnableBlastFurnaceCompatibility = true\n");
         Assert.Equal(new[] { "blastfurnace:IronScrap>Iron", "blastfurnace:CopperOre>Copper", "blastfurnace:TinOre>Tin" },
             ItemManager.Instance.ItemConversions.Select(c => $"{c.Config.Station}:{c.Config.FromItem}>{c.Config.ToItem}"));
 
         ItemManager.Instance.RegisterItems();
         ItemManager.Instance.RegisterItems();
-        Assert.Equal("IronScrap>BlackMetal,CopperOre>Copper", Furnace(smelter));
+        Assert.Equal(new[] { "IronScrap>BlackMetal", "CopperOre>Copper" },
+            smelter.m_conversion.Select(c => c.m_from.gameObject.name + ">" + c.m_to.gameObject.name));
 
         PrefabManager.Instance.AddPrefab(new GameObject("blastfurnace"));
-        var log = new StringWriter();
+        var (console, log) = (Console.Out, new StringWriter());
         Console.SetOut(log);
         ItemManager.Instance.RegisterItems();
+        Console.SetOut(console);
         Assert.Contains("Could not find the vanilla blastfurnace", log.ToString());
         UnityEngine.Object.Destroy(plugin);
     }
