@@ -144,11 +144,8 @@ public sealed class AllTheOresMagicPlugin : BepInEx.BaseUnityPlugin
             return;
         }
 
-        foreach (var recipe in BlastFurnaceRecipes)
+        foreach (var (inputItem, outputItem) in BlastFurnaceRecipes)
         {
-            var inputItem = recipe.Input;
-            var outputItem = recipe.Output;
-
             // Matches on the input prefab name only. An existing IronScrap entry counts as present
             // even if its output differs.
             var alreadyPresent = blastFurnace.m_conversion.Any(conversion =>
