@@ -21,7 +21,7 @@ public sealed class AllTheOresMagicSettings
 
     /// <summary>
     /// Binds every entry at construction, so the values are read once, before Awake registers
-    /// anything. The six cost and yield defaults give 30 Black Metal and 1 Refined Eitr for 15 of
+    /// anything. The nine cost and yield defaults give 30 Black Metal and 1 Refined Eitr for 15 of
     /// each metal.
     /// </summary>
     public AllTheOresMagicSettings(ConfigFile config)
